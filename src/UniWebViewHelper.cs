@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class UniWebViewHelper {
+
+    public static int screenHeight {
+        get {
+            return Screen.height;
+        }
+    }
+
+    public static int screenWidth {
+        get {
+            return Screen.width;
+        }
+    }
+
+    public static int screenScale {
+        get {
+            // This always returns 1, so sizes from these helpers are raw screen pixels.
+            return 1;
+        }
+    }
+
+    public static string streamingAssetURLForPath(string path) {
+        return "file:///android_asset/" + path;
+    }
+}
