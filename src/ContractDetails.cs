@@ -26,7 +26,7 @@ public class ContractDetails : MBehaviour {
   private JSONNode data;
 
   public void Setup(int idx) {
-    LbsMain.OpenThis(this);
+    TorvezaMain.OpenThis(this);
     
     // idx must be a valid index into MyInfo.contracts; no bounds check is made here.
     data = MyInfo.contracts[idx];

@@ -24,7 +24,7 @@ public class ContractList : MBehaviour {
   private float scrollEnd;
 
   public void Setup() {
-    LbsMain.OpenThis(this);
+    TorvezaMain.OpenThis(this);
 
     if (this.buttons != null) {
       foreach (var b in this.buttons) {

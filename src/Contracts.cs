@@ -42,6 +42,6 @@ public class Contracts : MBehaviour {
   }
 
   public void OnButton() {
-    LbsMain.Instance.contractDetails.Setup(this.idx);
+    TorvezaMain.Instance.contractDetails.Setup(this.idx);
   }
 }

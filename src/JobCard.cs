@@ -8,7 +8,7 @@ public class JobCard : MBehaviour {
   /// Lists every card in cards, one line each, as raw JSON text.
   /// </summary>
   public void Setup(JSONNode cards) {
-    LbsMain.OpenThis(this);
+    TorvezaMain.OpenThis(this);
 
     string s = string.Empty;
     for (int i = 0; i < cards.Count; ++ i) {

@@ -25,7 +25,7 @@ public class JobDetails : MBehaviour {
   /// MyInfo.followups.
   /// </summary>
   public void Setup(int idx, bool isFollowup = false) {
-    LbsMain.OpenThis(this);
+    TorvezaMain.OpenThis(this);
 
     if (isFollowup) {
       SetupFollowUpOrder(idx);

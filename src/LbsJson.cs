@@ -14,3 +14,19 @@ public static class EnumInfo {
     public static JSONNode QnaType;
     public static JSONNode QnaSubType;
 }
+
+/// <summary>
+/// Service types as the server numbers them; 0 is a follow-up order.
+/// </summary>
+public enum ServiceType {
+    PCO = 1,
+    Pest = 2,
+    Hygiene = 3,
+}
+
+/// <summary>
+/// WeekCycle is a mask of weeks of the month; Var means DayCycle holds days of the month instead.
+/// </summary>
+public enum ContractWeekCycle {
+    Var = 0,
+}

@@ -23,7 +23,7 @@ public class TicketList : MBehaviour {
     float scrollEnd;
 
     public void Setup() {
-        LbsMain.OpenThis(this);
+        TorvezaMain.OpenThis(this);
 
         if (buttons != null) {
             foreach (Ticket c in buttons) {
