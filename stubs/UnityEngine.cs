@@ -88,6 +88,10 @@ namespace UnityEngine {
       return components.OfType<T>().FirstOrDefault();
     }
 
+    public T[] GetComponents<T>() {
+      return components.OfType<T>().ToArray();
+    }
+
     public T GetComponentInChildren<T>(bool includeInactive) {
       return Engine.Tree(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
     }
@@ -99,14 +103,17 @@ namespace UnityEngine {
     /// <summary>Calls the named method, with the given arguments converted to its parameters, on
     /// every script of this object that has it.</summary>
     public void SendMessage(string methodName, params object[] args) {
+      var received = false;
       foreach (var c in components.ToList()) {
         var m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
           .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
         if (m == null) continue;
+        received = true;
         var ps = m.GetParameters();
         var values = ps.Select((p, i) => i < args.Length ? (args[i] is string s && p.ParameterType != typeof(string) ? Convert.ChangeType(s, p.ParameterType) : args[i]) : p.DefaultValue).ToArray();
         Engine.Invoke(c, m, values);
       }
+      if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
     }
   }
 
