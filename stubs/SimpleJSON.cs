@@ -15,7 +15,7 @@ namespace SimpleJSON {
     public virtual int Count => 0;
     public virtual string Value => null;
 
-    public int AsInt => (int)AsFloat;
+    public int AsInt => int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : (int)AsFloat;
     public float AsFloat => float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : 0;
 
     public override string ToString() => string.Empty;
