@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -27,7 +29,7 @@ public static class PortalServer {
       return token != null && sessions.TryGetValue(token, out var account) ? account : null;
     }
     IResult Json(JsonNode reply) {
-      return Results.Text(reply.ToJsonString(), "application/json");
+      return Results.Text(reply.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }), "application/json; charset=utf-8");
     }
     IResult Error(string code) {
       return Json(new JsonObject { ["error"] = code });
