@@ -14,8 +14,8 @@ namespace UnityEngine {
   }
 
   public class Texture : Object {
-    public virtual int width { get; protected set; }
-    public virtual int height { get; protected set; }
+    public int width { get; protected set; }
+    public int height { get; protected set; }
 
     protected Color[] pixels;
 
@@ -69,7 +69,6 @@ namespace UnityEngine {
   public class WebCamTexture : Texture {
     public static int deviceAngle;
 
-    public bool isPlaying { get; private set; }
     public int videoRotationAngle => deviceAngle;
 
     public WebCamTexture(int requestedWidth, int requestedHeight, int requestedFPS) {
@@ -83,8 +82,8 @@ namespace UnityEngine {
       }
     }
 
-    public void Play() { isPlaying = true; }
-    public void Stop() { isPlaying = false; }
+    public void Play() { }
+    public void Stop() { }
   }
 
   public class WWWForm {
