@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -89,7 +90,6 @@ namespace UnityEngine {
   public class WWWForm {
     private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
     private readonly MultipartFormDataContent files = new MultipartFormDataContent();
-    private bool hasFiles;
 
     public void AddField(string fieldName, string value) {
       fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
@@ -103,11 +103,10 @@ namespace UnityEngine {
       var part = new ByteArrayContent(contents);
       part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(mimeType);
       files.Add(part, fieldName, fileName);
-      hasFiles = true;
     }
 
     internal HttpContent Content() {
-      if (!hasFiles) return new FormUrlEncodedContent(fields);
+      if (!files.Any()) return new FormUrlEncodedContent(fields);
       var all = new MultipartFormDataContent();
       foreach (var f in fields) all.Add(new StringContent(f.Value), f.Key);
       foreach (var part in files) all.Add(part);
