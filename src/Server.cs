@@ -14,6 +14,10 @@ public class Server : MonoBehaviour {
 	private struct ERR {
 		public static SimpleJSON.JSONClass HTTP = new SimpleJSON.JSONClass();
 		public static SimpleJSON.JSONClass LOGIN = new SimpleJSON.JSONClass();
+		static ERR() {
+			HTTP["error"] = "httpErr";
+			LOGIN["error"] = "loginErr";
+		}
 	}
 	private static Server _instance;
     public static bool LoggedIn;
@@ -21,8 +25,7 @@ public class Server : MonoBehaviour {
 	public static string server = "https://app.client-portal.example:8080/client/";
 
     /// <summary>
-    /// Created on first use; the error replies are also filled in here, so ERR is empty before the
-    /// first access.
+    /// Created on first use.
     /// </summary>
     public static Server instance {
         get {
@@ -32,9 +35,6 @@ public class Server : MonoBehaviour {
                 gameObject.name = "TORVEZA Server";
                 // Kept across scene changes so running requests are not cut off.
                 DontDestroyOnLoad(gameObject);
-
-                ERR.HTTP["error"] = "httpErr";
-                ERR.LOGIN["error"] = "loginErr";
                 toInit = false;
             }
             return _instance;
