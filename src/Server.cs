@@ -134,10 +134,11 @@ public class Server : MonoBehaviour {
 
         yield return req;
 
-        // On this path the overlay and activity indicator stay on; only the bytes-and-pics
-        // overload clears them here.
+        // On a network error the overlay and activity indicator are cleared after the callback.
         if(req.error!=null) {
             callback(ERR.HTTP);
+            TorvezaMain.Instance.grey.SetActive(false);
+            Handheld.StopActivityIndicator();
             yield break;
         }
 
@@ -163,6 +164,8 @@ public class Server : MonoBehaviour {
 
         if(req.error!=null) {
             callback(ERR.HTTP);
+            TorvezaMain.Instance.grey.SetActive(false);
+            Handheld.StopActivityIndicator();
             yield break;
         }
 
@@ -195,6 +198,8 @@ public class Server : MonoBehaviour {
 
         if(req.error!=null) {
             callback(ERR.HTTP);
+            TorvezaMain.Instance.grey.SetActive(false);
+            Handheld.StopActivityIndicator();
             yield break;
         }
 

@@ -186,8 +186,15 @@ public class ScreenTests {
       Server.Query("clientData", res => error = res["error"]);
       Engine.Settle();
       Assert.Equal("httpErr", error);
-      Assert.True(Shown("Grey"));
-      Assert.True(Handheld.activityIndicator);
+      Assert.False(Shown("Grey") || Handheld.activityIndicator);
+      Server.Query("techRemarks", new Dictionary<string, string>(), res => error = res["error"] + " posted");
+      Engine.Settle();
+      Assert.Equal("httpErr posted", error);
+      Assert.False(Shown("Grey") || Handheld.activityIndicator);
+      Server.Query("report", new Dictionary<string, string>(), new Texture2D(8, 8), new Texture2D[0], res => error = res["error"] + " uploaded");
+      Engine.Settle();
+      Assert.Equal("httpErr uploaded", error);
+      Assert.False(Shown("Grey") || Handheld.activityIndicator);
       Tap("call Main Login");
       Assert.Equal("網絡連線失敗，請稍後再試。", Text("DialogText"));
     } finally {
