@@ -46,6 +46,8 @@ public class ContractList : MBehaviour {
     // At least one slot so the template always has a place, even with no contracts.
     this.buttons = new Contracts[Mathf.Max(this.buttonCount, 1)];
 
+    // Each open fills the rows from the first contract again.
+    this.start = 0;
     this.buttons[0] = this.template;
     
     if (MyInfo.contracts.Count > 0) {

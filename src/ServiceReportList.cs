@@ -44,6 +44,8 @@ public class ServiceReportList : MBehaviour {
         // At least one row so the template slot always exists, even with no reports.
         buttons = new ServiceReport[Mathf.Max(buttonCount, 1)];
 
+        // Each open fills the rows from the first report again.
+        start = 0;
         buttons[0] = template;
         if(MyInfo.reports.Count>0) {
             buttons[0].Setup(0);

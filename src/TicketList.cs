@@ -46,6 +46,8 @@ public class TicketList : MBehaviour {
 
         buttons = new Ticket[Mathf.Max(buttonCount, 1)];
 
+        // Each open fills the rows from the first row again.
+        start = 0;
         // The template itself serves as row 0, so only rows from 1 upward are instantiated.
         buttons[0] = template;
         buttons[0].Setup(0);

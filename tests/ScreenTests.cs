@@ -22,6 +22,8 @@ public class ScreenTests {
     Assert.Equal("HY-2026-0106", Text("ContractRow#4", "ContractNumber"));
     var scrolled = Program.Find("ContractScrollBar").GetComponent<UIScrollBar>().value;
     Assert.InRange(scrolled, 0.4f, 0.6f);
+    Tap("call ContractList Setup");
+    Assert.Equal("PS-2026-0102", Text("ContractRow#1", "ContractNumber"));
     Tap("drag ContractPanel -1200");
     Assert.Equal("PC-2026-0101", Text("ContractRow#0", "ContractNumber"));
     Assert.Equal(5, Program.Objects().Count(g => g.name.StartsWith("ContractRow")));
@@ -60,7 +62,7 @@ public class ScreenTests {
   [Fact]
   public void ServiceReportsListAndOpenTheirPage() {
     Login();
-    Tap("call ServiceReportList Setup");
+    Tap("call ServiceReportList Setup", "drag ReportPanel 900", "call ServiceReportList Setup");
     Assert.Equal("2026-12-03   09:45", Text("ReportRow#2", "DateTime"));
     Assert.Equal("跟進服務", Text("ReportRow#2", "ServiceName"));
     Assert.Equal("防治蟲鼠服務", Text("ReportRow#1", "ServiceName"));
@@ -82,6 +84,10 @@ public class ScreenTests {
     Tap("call " + rows["1002"] + " OnButton");
     Assert.EndsWith("&ID=1002", WebView().url);
     Assert.Contains("可否把服務改到星期五", WebView().page);
+    var all = MyInfo.tickets.ToString();
+    MyInfo.tickets = SimpleJSON.JSONNode.Parse(all.TrimEnd(']') + "," + all.TrimStart('['));
+    Tap("drag TicketPanel 1200", "call TicketList Setup");
+    Assert.Equal((string)MyInfo.tickets[0]["TicketID"], Text("TicketRow#1", "TicketID"));
   }
 
   [Fact]
