@@ -88,7 +88,7 @@ public struct UniWebViewMessage {
 
             string detail = string.Empty;
             for (int i = 1; i < r1.Length; i++) {
-                detail += r1[i];
+                detail += (i > 1 ? "://" : string.Empty) + r1[i];
             }
 
             var r2 = detail.Split('?');

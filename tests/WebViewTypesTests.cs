@@ -11,6 +11,8 @@ public class WebViewTypesTests {
     Assert.Equal("2", m.args["x"]);
     Assert.Equal("a b c", m.args["name"]);
     Assert.False(m.args.ContainsKey("flag"));
+    m = new UniWebViewMessage("uniwebview://open?url=https://example.com/a");
+    Assert.Equal(("open", "https://example.com/a"), (m.path, m.args["url"]));
   }
 
   [Fact]
