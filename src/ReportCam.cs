@@ -47,11 +47,13 @@ public class ReportCam : MonoBehaviour {
         // Only these angle cases are handled; for any other angle the result is the 2x2
         // placeholder.
         if(webcam.videoRotationAngle==0) {
+            Destroy(pic);
             pic = new Texture2D(webcam.width, webcam.height);
             pic.SetPixels(webcam.GetPixels());
         } else if(webcam.videoRotationAngle==-90 || webcam.videoRotationAngle==270) {
             // Width and height swap for quarter turns, so a 1280x720 feed gives a 720x1280
             // picture.
+            Destroy(pic);
             pic = new Texture2D(webcam.height, webcam.width);
             x = pic.width;
             y = pic.height;
@@ -61,6 +63,7 @@ public class ReportCam : MonoBehaviour {
                 }
             }
         } if(webcam.videoRotationAngle==90 || webcam.videoRotationAngle==-270) {
+            Destroy(pic);
             pic = new Texture2D(webcam.height, webcam.width);
             x = pic.width;
             y = pic.height;
@@ -70,6 +73,7 @@ public class ReportCam : MonoBehaviour {
                 }
             }
         } if(webcam.videoRotationAngle==180 || webcam.videoRotationAngle==-180) {
+            Destroy(pic);
             pic = new Texture2D(webcam.width, webcam.height);
             x = pic.width;
             y = pic.height;
@@ -100,6 +104,8 @@ public class ReportCam : MonoBehaviour {
 
     public void RejectPic() {
         resPanel.SetActive(false);
+        // The rejected picture was never handed out, so it is let go.
+        Destroy(res.pic);
         webcam.Play();
         camPanel.SetActive(true);
     }

@@ -37,6 +37,11 @@ namespace UnityEngine {
       return (T)map[original];
     }
 
+    /// <summary>The scripts destroy only textures; a destroyed one lets its pixels go.</summary>
+    public static void Destroy(Object target) {
+      if (target is Texture texture) texture.pixels = null;
+    }
+
     public static void DontDestroyOnLoad(Object target) {
       target.root.kept = true;
     }

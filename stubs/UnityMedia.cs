@@ -18,7 +18,7 @@ namespace UnityEngine {
     public int width { get; protected set; }
     public int height { get; protected set; }
 
-    protected Color[] pixels;
+    protected internal Color[] pixels;
 
     public Color[] GetPixels() {
       return (Color[])pixels.Clone();
