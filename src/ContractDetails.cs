@@ -114,7 +114,6 @@ public class ContractDetails : MBehaviour {
       MonthCycle.text    = string.Join(" ", ls.ToArray());
     }
 
-    var serviceType = data["ServiceType"].AsInt;
     if (data["ServiceType"].AsInt == (int)global::ServiceType.PCO) {
       // Each item adds a line even when its count is zero, so the three columns stay row-aligned;
       // the last item has no trailing newline.

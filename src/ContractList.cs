@@ -59,14 +59,14 @@ public class ContractList : MBehaviour {
     for (int i = 1; i < this.buttons.Length; ++i) {
       // Buttons made on earlier opens are reused; only the shortfall is instantiated.
       if (i >= this.buttonCache.Length) {
-        this.buttons[i] = Instantiate(this.template) as Contracts;
+        this.buttons[i] = Instantiate(this.template);
         this.buttons[i].transform.parent = this.template.transform.parent;
         this.buttons[i].transform.localScale = this.template.transform.localScale;
       } else {
         this.buttons[i] = this.buttonCache[i];
       }
 
-      this.buttons[i].transform.localPosition = this.template.transform.localPosition + (Vector3.up * this.rowHeight * (float)-i);
+      this.buttons[i].transform.localPosition = this.template.transform.localPosition + (Vector3.up * this.rowHeight * -i);
       this.buttons[i].Setup(this.start + i);
     }
 
@@ -78,7 +78,7 @@ public class ContractList : MBehaviour {
 
     SetActive(true);
 
-    ToggleScrollBar(MyInfo.contracts.Count >= this.buttonOnScreen ? true : false);
+    ToggleScrollBar(MyInfo.contracts.Count >= this.buttonOnScreen);
   }
 
   void Refresh() {

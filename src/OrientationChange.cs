@@ -5,7 +5,6 @@ using UnityEngine.UI;
 /// branch.
 /// </summary>
 public class OrientationChange : MonoBehaviour {
-    public OrientationChange() {}
     private void OnSelect(bool selected) {
         if (selected) {
             Screen.orientation = UnityEngine.ScreenOrientation.LandscapeLeft;

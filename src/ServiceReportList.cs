@@ -56,7 +56,7 @@ public class ServiceReportList : MBehaviour {
             // Rows made earlier are reused; new ones are cloned only when more are needed than
             // ever before.
             if(a>=buttonCache.Length) {
-                buttons[a] = Instantiate(template) as ServiceReport;
+                buttons[a] = Instantiate(template);
                 buttons[a].transform.parent = template.transform.parent;
                 buttons[a].transform.localScale = template.transform.localScale;
             } else {
