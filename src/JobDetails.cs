@@ -230,13 +230,11 @@ public class JobDetails : MBehaviour {
   }
 
   public void EditTechRemarks(string _remarks) {
-    string queryKey = "techRemarks";
-    // This local dictionary hides the data field, so the field is read as this.data.
-    var data = new Dictionary<string, string>();
+    var postData = new Dictionary<string, string>();
     // Remarks are sent keyed by ContractID, not by a job id.
-    data.Add("ContractID", this.data["ContractID"]);
-    data.Add("remarks", _remarks);
-    Server.Query(queryKey, data, OnTechRemarksChanged);
+    postData.Add("ContractID", data["ContractID"]);
+    postData.Add("remarks", _remarks);
+    Server.Query("techRemarks", postData, OnTechRemarksChanged);
   }
 
   void OnTechRemarksChanged(SimpleJSON.JSONClass result) {
