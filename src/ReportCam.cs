@@ -62,7 +62,7 @@ public class ReportCam : MonoBehaviour {
                     pic.SetPixel(x-1-a, b, webcam.GetPixel(b, a));
                 }
             }
-        } if(webcam.videoRotationAngle==90 || webcam.videoRotationAngle==-270) {
+        } else if(webcam.videoRotationAngle==90 || webcam.videoRotationAngle==-270) {
             Destroy(pic);
             pic = new Texture2D(webcam.height, webcam.width);
             x = pic.width;
@@ -72,7 +72,7 @@ public class ReportCam : MonoBehaviour {
                     pic.SetPixel(a, y-1-b, webcam.GetPixel(b, a));
                 }
             }
-        } if(webcam.videoRotationAngle==180 || webcam.videoRotationAngle==-180) {
+        } else if(webcam.videoRotationAngle==180 || webcam.videoRotationAngle==-180) {
             Destroy(pic);
             pic = new Texture2D(webcam.width, webcam.height);
             x = pic.width;
